@@ -1,0 +1,24 @@
+/*
+ * Applies the configured sorting layer name and order on Start to the object's Renderer and, when
+ * present, to its SkinnedMeshRenderer.
+ */
+using UnityEngine;
+
+public class ChangeSortingLayer : MonoBehaviour {
+    [SerializeField]
+    private string sortingLayer;
+
+    [SerializeField]
+    private int sortingOrder;
+
+    private void Start() {
+      if ((Object) this.GetComponent<Renderer>() != (Object) null) {
+        this.GetComponent<Renderer>().sortingLayerName = this.sortingLayer;
+        this.GetComponent<Renderer>().sortingOrder = this.sortingOrder;
+      }
+      if ((Object) this.GetComponent<SkinnedMeshRenderer>() == (Object) null)
+        return;
+      this.GetComponent<SkinnedMeshRenderer>().sortingLayerName = this.sortingLayer;
+      this.GetComponent<SkinnedMeshRenderer>().sortingOrder = this.sortingOrder;
+    }
+}

@@ -1,0 +1,13 @@
+/*
+ * A private Select method that focuses the assigned UI Button.
+ */
+using UnityEngine;
+using UnityEngine.UI;
+
+public class SelectButton : MonoBehaviour {
+  public Button button;
+
+  void Select () {
+    button.Select ();
+  }
+}
