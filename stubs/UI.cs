@@ -1,0 +1,99 @@
+// Stand-in for the Unity engine's UI, events and event system (UnityEngine.UI,
+// UnityEngine.Events, UnityEngine.EventSystems): text, images, buttons and UnityEvent. Nothing is
+// drawn; each keeps what the scripts set.
+using System.Collections.Generic;
+
+namespace UnityEngine.Events
+{
+    public delegate void UnityAction();
+    public delegate void UnityAction<T0, T1>(T0 arg0, T1 arg1);
+
+    public class UnityEvent
+    {
+        readonly List<UnityAction> listeners = new List<UnityAction>();
+
+        public void AddListener(UnityAction call)
+        {
+            listeners.Add(call);
+        }
+
+        public void Invoke()
+        {
+            foreach (UnityAction call in listeners.ToArray())
+            {
+                call();
+            }
+        }
+    }
+}
+
+namespace UnityEngine.EventSystems
+{
+    public class BaseEventData
+    {
+    }
+}
+
+namespace UnityEngine
+{
+    public class RectTransform : Component
+    {
+        public Vector2 sizeDelta = new Vector2(100, 100);
+
+        public Rect rect { get { return new Rect(-sizeDelta.x / 2, -sizeDelta.y / 2, sizeDelta.x, sizeDelta.y); } }
+
+        public Vector3 localPosition { get { return transform.localPosition; } set { transform.localPosition = value; } }
+    }
+}
+
+namespace UnityEngine.UI
+{
+    using UnityEngine.EventSystems;
+
+    public class Graphic : Behaviour
+    {
+        public Color color = Color.white;
+
+        public RectTransform rectTransform
+        {
+            get { return GetComponent<RectTransform>() ?? gameObject.AddComponent<RectTransform>(); }
+        }
+    }
+
+    public class Text : Graphic
+    {
+        public string text = "";
+
+        /// <summary>Ten units a character.</summary>
+        public float preferredWidth { get { return text.Length * 10; } }
+    }
+
+    public class Image : Graphic
+    {
+        public Sprite sprite;
+    }
+
+    public class Selectable : Behaviour
+    {
+        internal static Selectable current;
+
+        /// <summary>Moves the selection here: the old one gets OnDeselect, this one OnSelect.</summary>
+        public void Select()
+        {
+            if (current == this)
+            {
+                return;
+            }
+            if (current != null)
+            {
+                current.SendMessage("OnDeselect", new BaseEventData());
+            }
+            current = this;
+            SendMessage("OnSelect", new BaseEventData());
+        }
+    }
+
+    public class Button : Selectable
+    {
+    }
+}
