@@ -1,7 +1,7 @@
 /*
  * A trigger that sets Animator values once. The player can set it off with Action while the base
  * check passes, if allowPlayerActivation is true. A TriggerAnimation call sets it off on the next
- * check. On enable, a trigger with refresh below Room that PlayerStats already records jumps to
+ * check. On enable, a trigger with refresh below OnScreenChange that PlayerStats already records jumps to
  * the end of its animation and stays spent.
  */
 using UnityEngine;
@@ -28,7 +28,7 @@ public class AnimationTrigger : Trigger {
   public override void OnEnable () {
     p = GameObject.Find("Player").transform;
     hasBeenTriggered = false;
-    if (refresh < Refresh.Room && PlayerStats.FindTrigger(this)) {
+    if (refresh < TriggerRefresh.OnScreenChange && PlayerStats.FindTrigger(this)) {
       // Normalized time 1 puts layer 0 at the last frame of the clip.
       anim.Play ("Animation", 0, 1);
       hasBeenTriggered = true;

@@ -361,3 +361,8 @@ public class InputHandler : MonoBehaviour {
 
     public static Transform interactPrefab;
 }
+
+public enum Button { Action, Jump, Attack }
+public enum ButtonState { State, Up, Down }
+public enum Axis { Horizontal, Vertical }
+public enum AxisState { State, Positive, Negative }

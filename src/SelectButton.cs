@@ -5,7 +5,7 @@ using UnityEngine;
 using UnityEngine.UI;
 
 public class SelectButton : MonoBehaviour {
-  public Button button;
+  public UnityEngine.UI.Button button;
 
   void Select () {
     button.Select ();

@@ -7,7 +7,7 @@ using UnityEngine.UI;
 using UnityEngine.EventSystems;
 
 public class UIButton : MonoBehaviour {
-  Button button;
+  UnityEngine.UI.Button button;
   Animator animator;
 
   [SerializeField] private Color startColor;
@@ -16,7 +16,7 @@ public class UIButton : MonoBehaviour {
   /// Components are fetched again on every enable, and the text color resets to startColor.
   /// </summary>
   void OnEnable () {
-    button = GetComponent<Button> ();
+    button = GetComponent<UnityEngine.UI.Button> ();
     animator = GetComponent<Animator> ();
     GetComponent<Text> ().color = startColor;
   }
