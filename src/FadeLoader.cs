@@ -155,6 +155,7 @@ public class FadeLoader : MonoBehaviour {
 
         sceneGOs[transitionToScene].SetActive(true);
         RefreshScreenTriggers();
+        RefreshSceneTriggers();
         GameObject.Find(activeScene).SetActive(false);
         activeScene = transitionToScene;
         p.GetComponent<NewPlayer>().disabled = false;

@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public class PianoHandler : MonoBehaviour
+{
+    public static bool pianoActive;
+}
