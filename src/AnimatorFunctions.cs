@@ -1,6 +1,6 @@
 /*
  * Animation-event handlers that pass clips to AudioPool.PlayLoop along with the object's x
- * position, emit particles or toggle an object, while OnEnable can move the mesh onto the
+ * position, emit particles or activate an object, while OnEnable can move the mesh onto the
  * Foreground sorting layer. Each sound passes a key from ClipName, and StopAllSounds reuses those
  * keys with a null clip.
  */
@@ -70,7 +70,7 @@ public class AnimatorFunctions : MonoBehaviour {
 	}
 
 	void StopAllSounds(){
-		for (int i = 0; i < 5; i++) {
+		for (int i = 1; i <= 5; i++) {
 			AudioPool.PlayLoop (null, ClipName(i), 1f, 0f, 0f, false, 1f, false, 0f);
 		}
 	}
@@ -87,6 +87,6 @@ public class AnimatorFunctions : MonoBehaviour {
 	}
 
 	void ActivateObject(){
-		activateObject.SetActive (false);
+		activateObject.SetActive (true);
 	}
 }

@@ -41,12 +41,12 @@ public class MegaDoorButton : Trigger
         interact.SetTrigger("Press");
         if (MindDoor.openedDoors == MindDoor.sequence)
         {
-            GetComponent<Animator>().SetTrigger("Wrong");
+            GetComponent<Animator>().SetTrigger("Doorbell");
             OpenMegaDoor();
         }
         else
         {
-            GetComponent<Animator>().SetTrigger("Doorbell");
+            GetComponent<Animator>().SetTrigger("Wrong");
             DropPlatform();
         }
     }

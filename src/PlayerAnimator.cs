@@ -76,9 +76,12 @@ public class PlayerAnimator : MonoBehaviour
         RaycastHit2D h = Physics2D.Raycast(transform.position, Vector2.down, Mathf.Infinity, groundLayerMask);
         if (pb.OnGround() && !pb.jumping && !PlayerStats.inDialogue && !pb.disabled)
         {
-            if (pb.step && pb.step.slippery && sa.AnimationName != "Sliding")
+            if (pb.step && pb.step.slippery)
             {
-                sa.state.SetAnimation(0, "Sliding", true);
+                if (sa.AnimationName != "Sliding")
+                {
+                    sa.state.SetAnimation(0, "Sliding", true);
+                }
             }
             else if (InputHandler.GetAxis(Axis.Horizontal, AxisState.State) != 0)
             {

@@ -76,7 +76,16 @@ public class Stepper : MonoBehaviour
 
     public void PlaySlideSound(float pitch)
     {
+        if (!sl)
+            sl = StepperLibrary.sl;
         pitch = slidePitchMin + (pitch * (slidePitchMax - slidePitchMin));
         AudioPool.PlayLoop(sl.stepperPresets[stepperType].slideSound, "Sliding", stepVol, stepVol, stepVol, true, pitch); 
     }
+}
+
+public enum Soundtype
+{
+    step,
+    jump,
+    land
 }
