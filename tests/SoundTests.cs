@@ -1,0 +1,135 @@
+using System.Linq;
+using Spine.Unity;
+using UnityEngine;
+using Xunit;
+
+public class SoundTests
+{
+    static AudioSource[] Sources()
+    {
+        return GameObject.Find("_GameMaster").GetComponentsInChildren<AudioSource>();
+    }
+
+    static string Playing()
+    {
+        return string.Join(",", Sources().Where(s => s.isPlaying).Select(s => s.clip.name).OrderBy(n => n));
+    }
+
+    [Fact]
+    public void OneShotsShareFreedSourcesAndASlideRenewedEachFrameStopsItsDurationAfterTheLastCall()
+    {
+        World.Start(root =>
+        {
+            Stepper ice = GameObject.Find("Ground").GetComponent<Stepper>();
+            ice.slippery = true;
+            ice.jumpPoint = ExampleScene.Child("Jump Point", ice.transform, new Vector2(15, 1)).transform;
+            ExampleScene.Serialize(ice, "stepVol", 0.2f);
+        });
+        Assert.Single(Sources());
+        Assert.Equal("Grass Slide", Playing());
+        // The jump event plays the player's jump and the ground's jump sound at once.
+        SkeletonAnimation spine = NewPlayer.p.GetComponentInChildren<SkeletonAnimation>();
+        spine.state.RaiseEvent("Jump");
+        Assert.Equal(3, Sources().Length);
+        Assert.Equal("Grass Jump,Grass Slide,Jump", Playing());
+        Engine.Step(20);
+        Assert.Equal("Grass Slide", Playing());
+        spine.state.RaiseEvent("Attack");
+        Assert.Equal(3, Sources().Length);
+        Assert.Equal("Grass Slide,Swing", Playing());
+        // The slide loops past its 1 s clip while the player stands on the ice, and stops 0.2 s
+        // after he leaves it.
+        Engine.Step(40);
+        Assert.Equal("Grass Slide", Playing());
+        World.Hold(8, KeyCode.Z);
+        Assert.True(NewPlayer.p.transform.position.y > 1.5f);
+        Assert.Equal("Grass Slide", Playing());
+        Engine.Step(12);
+        Assert.True(NewPlayer.p.transform.position.y > 1.5f);
+        Assert.Equal("", Playing());
+        Engine.Step(20);
+        Assert.Equal("Grass Slide", Playing());
+        Assert.Equal(3, Sources().Length);
+        World.NoErrors();
+    }
+
+    [Fact]
+    public void AClockTickingEachFrameKeepsOneSourceAndFallsSilentWhenItStops()
+    {
+        World.Start(root =>
+        {
+            RotateSprite clock = ExampleScene.Child("Clock", root, new Vector2(2, 3)).AddComponent<RotateSprite>();
+            clock.speed = 90;
+            ExampleScene.Serialize(clock, "tickSound", ExampleScene.Clip("Tick", 0.51f));
+        }, 60);
+        // The tick restarts when its clip ends (frames 26 and 52), on the same source.
+        Assert.Single(Sources());
+        Assert.Equal("Tick", Playing());
+        Assert.NotEqual(0, GameObject.Find("Clock").transform.rotation.eulerAngles.z);
+        GameObject.Find("Clock").SetActive(false);
+        Engine.Step(10);
+        Assert.Equal("Tick", Playing());
+        Engine.Step(20);
+        Assert.Equal("", Playing());
+        World.NoErrors();
+    }
+
+    [Fact]
+    public void AnimationSoundsArePannedByXAndStopAllSoundsStopsEachKeyAtOnce()
+    {
+        World.Start(root =>
+        {
+            AnimatorFunctions door = ExampleScene.Child("Door", root, new Vector2(3, 1)).AddComponent<AnimatorFunctions>();
+            for (int i = 1; i <= 4; i++)
+            {
+                ExampleScene.Serialize(door, "audioClip" + i, ExampleScene.Clip("Door " + i, 2));
+            }
+            ExampleScene.Serialize(door, "audioClipVariations", new[] { ExampleScene.Clip("Creak", 2) });
+        });
+        GameObject door = GameObject.Find("Door");
+        foreach (string e in new[] { "PlaySound1", "PlaySound2", "PlaySound3", "PlaySound4", "PlayVariations" })
+        {
+            door.SendMessage(e);
+        }
+        Engine.Step(10);
+        door.SendMessage("PlaySound1");
+        Assert.Equal(5, Sources().Length);
+        Assert.Equal("Creak,Door 1,Door 2,Door 3,Door 4", Playing());
+        Camera cam = Camera.main;
+        float pan = (3 - cam.transform.position.x) / (cam.orthographicSize * cam.aspect);
+        Assert.True(pan > 0.1f && pan < 0.9f, "pan " + pan);
+        Assert.All(Sources(), s => Assert.Equal(pan, s.panStereo, 3));
+        door.SendMessage("StopAllSounds");
+        Assert.Equal("", Playing());
+        World.NoErrors();
+    }
+
+    [Fact]
+    public void AnimationEventsEmitParticlesActivateAnObjectAndBringTheMeshForward()
+    {
+        World.Start(root =>
+        {
+            GameObject lamp = ExampleScene.Child("Lamp", root, Vector2.zero);
+            lamp.AddComponent<MeshRenderer>();
+            AnimatorFunctions f = lamp.AddComponent<AnimatorFunctions>();
+            ExampleScene.Serialize(f, "setToForeground", true);
+            ExampleScene.Serialize(f, "particles", ExampleScene.Child("Sparks", lamp.transform, Vector2.zero).AddComponent<ParticleSystem>());
+            ExampleScene.Serialize(f, "emitAmount", 7);
+            GameObject light = ExampleScene.Child("Light", root, Vector2.zero);
+            light.SetActive(false);
+            ExampleScene.Serialize(f, "activateObject", light);
+            GameObject flat = ExampleScene.Child("Flat", root, Vector2.zero);
+            flat.AddComponent<SpriteRenderer>();
+            ExampleScene.Serialize(flat.AddComponent<AnimatorFunctions>(), "setToForeground", true);
+        });
+        MeshRenderer mesh = World.Find<MeshRenderer>("Lamp");
+        Assert.Equal("Foreground", mesh.sortingLayerName);
+        Assert.Equal(5, mesh.sortingOrder);
+        Assert.Equal("Default", World.Find<SpriteRenderer>("Flat").sortingLayerName);
+        GameObject.Find("Lamp").SendMessage("EmitParticles");
+        GameObject.Find("Lamp").SendMessage("ActivateObject");
+        Assert.Equal(7, World.Find<ParticleSystem>("Sparks").particleCount);
+        Assert.NotNull(GameObject.Find("Light"));
+        World.NoErrors();
+    }
+}
