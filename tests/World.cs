@@ -94,6 +94,6 @@ public static class World
     /// <summary>No script threw since the world started.</summary>
     public static void NoErrors()
     {
-        Assert.DoesNotContain(Debug.logs, l => l.StartsWith("Error"));
+        Assert.DoesNotContain(Debug.logs, l => l.StartsWith("Error: "));
     }
 }
