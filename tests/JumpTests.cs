@@ -1,0 +1,62 @@
+using Spine.Unity;
+using UnityEngine;
+using Xunit;
+
+public class JumpTests
+{
+    [Fact]
+    public void ZJumpsOnlyFromTheGroundWithJumpBounceStandAndRunAnimations()
+    {
+        World.Start();
+        NewPlayer p = NewPlayer.p;
+        SkeletonAnimation sa = p.GetComponentInChildren<SkeletonAnimation>();
+        Assert.Equal("Stand", sa.AnimationName);
+        World.Hold(1, KeyCode.Z);
+        Assert.True(p.jumping);
+        Assert.Equal("Jump", sa.AnimationName);
+        Assert.Equal("Y Bounce", sa.state.GetCurrent(1).AnimationName);
+        // Z again while rising, while the ground is still remembered, and at the top: no second jump.
+        float top = 0;
+        for (int i = 0; i < 40; i++)
+        {
+            Input.SetKeys(i == 2 || i == 12 ? new[] { KeyCode.Z } : new KeyCode[0]);
+            Engine.Step(1);
+            top = Mathf.Max(top, p.transform.position.y);
+        }
+        Assert.InRange(top, 2.1f, 2.4f);
+        Assert.True(p.OnGround());
+        Assert.False(p.jumping);
+        Assert.Equal(1, p.transform.position.y, 2);
+        Assert.Equal("Stand", sa.AnimationName);
+        Input.SetKeys(new[] { KeyCode.RightArrow });
+        Engine.Step(10);
+        Assert.Equal("Run", sa.AnimationName);
+        Input.SetKeys(new KeyCode[0]);
+        Engine.Step(10);
+        Assert.Equal("Stand", sa.AnimationName);
+        World.NoErrors();
+    }
+
+    [Fact]
+    public void FallingZGivesNoJumpAHighFallShowsJumpAndLandsWithABounce()
+    {
+        World.Start(root => GameObject.Find("Player").transform.position = new Vector3(0, 8, 0), 3);
+        SkeletonAnimation sa = NewPlayer.p.GetComponentInChildren<SkeletonAnimation>();
+        World.Hold(1, KeyCode.Z);
+        Assert.False(NewPlayer.p.jumping);
+        Assert.True(NewPlayer.p.velocity.y < 0);
+        Assert.Equal("Jump", sa.AnimationName);
+        Assert.Null(sa.state.GetCurrent(1));
+        Engine.Step(60);
+        Assert.True(NewPlayer.p.OnGround());
+        Assert.Equal("Stand", sa.AnimationName);
+        Assert.Equal("Y Bounce", sa.state.GetCurrent(1).AnimationName);
+        World.NoErrors();
+
+        // From 1.5 the drop is under minFallHeight: no Jump pose on the way down.
+        World.Start(null, 3);
+        Assert.False(NewPlayer.p.OnGround());
+        Assert.Null(NewPlayer.p.GetComponentInChildren<SkeletonAnimation>().AnimationName);
+        World.NoErrors();
+    }
+}
