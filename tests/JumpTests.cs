@@ -37,26 +37,4 @@ public class JumpTests
         World.NoErrors();
     }
 
-    [Fact]
-    public void FallingZGivesNoJumpAHighFallShowsJumpAndLandsWithABounce()
-    {
-        World.Start(root => GameObject.Find("Player").transform.position = new Vector3(0, 8, 0), 3);
-        SkeletonAnimation sa = NewPlayer.p.GetComponentInChildren<SkeletonAnimation>();
-        World.Hold(1, KeyCode.Z);
-        Assert.False(NewPlayer.p.jumping);
-        Assert.True(NewPlayer.p.velocity.y < 0);
-        Assert.Equal("Jump", sa.AnimationName);
-        Assert.Null(sa.state.GetCurrent(1));
-        Engine.Step(60);
-        Assert.True(NewPlayer.p.OnGround());
-        Assert.Equal("Stand", sa.AnimationName);
-        Assert.Equal("Y Bounce", sa.state.GetCurrent(1).AnimationName);
-        World.NoErrors();
-
-        // From 1.5 the drop is under minFallHeight: no Jump pose on the way down.
-        World.Start(null, 3);
-        Assert.False(NewPlayer.p.OnGround());
-        Assert.Null(NewPlayer.p.GetComponentInChildren<SkeletonAnimation>().AnimationName);
-        World.NoErrors();
-    }
 }

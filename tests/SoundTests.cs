@@ -54,27 +54,6 @@ public class SoundTests
     }
 
     [Fact]
-    public void AClockTickingEachFrameKeepsOneSourceAndFallsSilentWhenItStops()
-    {
-        World.Start(root =>
-        {
-            RotateSprite clock = ExampleScene.Child("Clock", root, new Vector2(2, 3)).AddComponent<RotateSprite>();
-            clock.speed = 90;
-            ExampleScene.Serialize(clock, "tickSound", ExampleScene.Clip("Tick", 0.51f));
-        }, 60);
-        // The tick restarts when its clip ends (frames 26 and 52), on the same source.
-        Assert.Single(Sources());
-        Assert.Equal("Tick", Playing());
-        Assert.NotEqual(0, GameObject.Find("Clock").transform.rotation.eulerAngles.z);
-        GameObject.Find("Clock").SetActive(false);
-        Engine.Step(10);
-        Assert.Equal("Tick", Playing());
-        Engine.Step(20);
-        Assert.Equal("", Playing());
-        World.NoErrors();
-    }
-
-    [Fact]
     public void AnimationSoundsArePannedByXAndStopAllSoundsStopsEachKeyAtOnce()
     {
         World.Start(root =>

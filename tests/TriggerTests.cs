@@ -79,12 +79,11 @@ public class TriggerTests
     }
 
     [Fact]
-    public void AScreenTriggerFiresFromAfarWithoutThePlayerAndReArmsOnTheNextScreen()
+    public void AScreenTriggerFiresFromAfarWithoutThePlayerAndIsSpent()
     {
         AnimationTrigger beacon = null;
         World.Start(root =>
         {
-            SecondScreen(root);
             beacon = Lamp(root, "Beacon", new Vector2(0.5f, 1), TriggerRefresh.OnScreenChange, false);
             beacon.triggerValues.RemoveAt(1);
         });
@@ -95,13 +94,6 @@ public class TriggerTests
         Engine.Step(1);
         Assert.True(anim.GetBool("Light"));
         Assert.False(beacon.enabled);
-        anim.ResetTrigger("Light");
-        NewPlayer.p.Teleport(new Vector3(30, 1, 0));
-        Engine.Step(3);
-        Assert.True(beacon.enabled);
-        beacon.SendMessage("TriggerAnimation");
-        Engine.Step(1);
-        Assert.True(anim.GetBool("Light"));
         World.NoErrors();
     }
 

@@ -35,23 +35,9 @@ public static class World
         {
             return a.Clone();
         }
-        if (value is IDictionary d)
+        if (value is ICollection)
         {
-            IDictionary copy = (IDictionary)Activator.CreateInstance(value.GetType());
-            foreach (DictionaryEntry e in d)
-            {
-                copy.Add(e.Key, e.Value);
-            }
-            return copy;
-        }
-        if (value is IList l)
-        {
-            IList copy = (IList)Activator.CreateInstance(value.GetType());
-            foreach (object item in l)
-            {
-                copy.Add(item);
-            }
-            return copy;
+            return Activator.CreateInstance(value.GetType(), value);
         }
         if (value == null || value is string || value is Delegate || value.GetType().IsValueType)
         {
