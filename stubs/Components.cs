@@ -227,7 +227,6 @@ namespace UnityEngine
         public void SetTrigger(string name) { values[name] = true; }
         public void ResetTrigger(string name) { values[name] = false; }
         public bool GetBool(string name) { return values.TryGetValue(name, out object v) && v is bool b && b; }
-        public float GetFloat(string name) { return values.TryGetValue(name, out object v) && v is float f ? f : 0; }
         public int GetInteger(string name) { return values.TryGetValue(name, out object v) && v is int i ? i : 0; }
 
         public void Play(string stateName, int layer = -1, float normalizedTime = 0)

@@ -83,7 +83,6 @@ namespace UnityEngine
         public static bool GetKey(KeyCode key) { return current.Contains(key); }
         public static bool GetKeyDown(KeyCode key) { return current.Contains(key) && !previous.Contains(key); }
         public static bool GetKeyUp(KeyCode key) { return !current.Contains(key) && previous.Contains(key); }
-        public static bool GetMouseButton(int button) { return mouseCurrent.Contains(button); }
         public static bool GetMouseButtonDown(int button) { return mouseCurrent.Contains(button) && !mousePrevious.Contains(button); }
 
         public static string[] GetJoystickNames()

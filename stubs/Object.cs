@@ -297,8 +297,6 @@ namespace UnityEngine
                 }
             }
         }
-
-        public bool isActiveAndEnabled { get { return enabledValue && owner.activeInHierarchy; } }
     }
 
     public class MonoBehaviour : Behaviour

@@ -14,7 +14,6 @@ namespace UnityEngine.SceneManagement
     public struct Scene
     {
         public string name { get; internal set; }
-        public int buildIndex { get; internal set; }
     }
 
     public static class SceneManager
@@ -72,7 +71,7 @@ namespace UnityEngine.SceneManagement
             queue.Clear();
             foreach (var load in loads)
             {
-                Scene scene = new Scene { name = load.name, buildIndex = names.IndexOf(load.name) };
+                Scene scene = new Scene { name = load.name };
                 if (load.mode == LoadSceneMode.Single)
                 {
                     foreach (GameObject go in Engine.objects.ToArray())

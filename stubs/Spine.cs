@@ -27,9 +27,7 @@ namespace Spine
 
     public class TrackEntry
     {
-        public int TrackIndex { get; internal set; }
         public string AnimationName { get; internal set; }
-        public bool Loop { get; internal set; }
     }
 
     public class AnimationStateData
@@ -54,7 +52,7 @@ namespace Spine
 
         public TrackEntry SetAnimation(int trackIndex, string animationName, bool loop)
         {
-            TrackEntry entry = new TrackEntry { TrackIndex = trackIndex, AnimationName = animationName, Loop = loop };
+            TrackEntry entry = new TrackEntry { AnimationName = animationName };
             tracks[trackIndex] = entry;
             return entry;
         }
