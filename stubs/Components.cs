@@ -48,12 +48,6 @@ namespace UnityEngine
 
     public class Coroutine : YieldInstruction
     {
-        internal Engine.Routine routine;
-
-        internal Coroutine(Engine.Routine routine)
-        {
-            this.routine = routine;
-        }
     }
 
     public class AsyncOperation : YieldInstruction

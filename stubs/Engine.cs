@@ -29,7 +29,6 @@ namespace UnityEngine
             public Stack<IEnumerator> stack = new Stack<IEnumerator>();
             public object wait;
             public int frame;
-            public bool done;
         }
 
         internal static List<GameObject> objects = new List<GameObject>();
@@ -119,11 +118,7 @@ namespace UnityEngine
             }
             try
             {
-                object result = m.Invoke(mb, m.GetParameters().Length == 1 ? new[] { arg } : null);
-                if (result is IEnumerator e && mb.gameObject.activeInHierarchy)
-                {
-                    StartRoutine(mb, e);
-                }
+                m.Invoke(mb, m.GetParameters().Length == 1 ? new[] { arg } : null);
             }
             catch (TargetInvocationException e)
             {
@@ -370,7 +365,7 @@ namespace UnityEngine
             r.stack.Push(e);
             routines.Add(r);
             Advance(r);
-            return new Coroutine(r);
+            return new Coroutine();
         }
 
         static void Advance(Routine r)
@@ -403,7 +398,6 @@ namespace UnityEngine
                 r.wait = current is WaitForSeconds w ? (object)(Time.time + w.seconds) : current;
                 return;
             }
-            r.done = true;
             routines.Remove(r);
         }
 
@@ -419,14 +413,6 @@ namespace UnityEngine
                 if (r.wait is float until)
                 {
                     ready = r.frame < frameCount && Time.time + 1e-4 >= until;
-                }
-                else if (r.wait is Coroutine c)
-                {
-                    ready = c.routine.done;
-                }
-                else if (r.wait is AsyncOperation op)
-                {
-                    ready = op.isDone;
                 }
                 else
                 {
