@@ -56,10 +56,12 @@ public class MenuTests
         Assert.Equal("Button 1", Selected());
         Tap(KeyCode.Space);
         Assert.Equal(new[] { "Button 1" }, clicks);
-        // Held for 0.8 s: it moves at once and then once every 0.25 s, clamped at the last button.
-        World.Hold(40, KeyCode.DownArrow);
+        // Held 0.6 s after a release: a move at once and one every 0.25 s, three that stop at the
+        // last button and then at the first, where a looping menu would wrap.
+        World.Hold(30, KeyCode.DownArrow);
         Assert.Equal("Button 0", Selected());
-        World.Hold(40, KeyCode.UpArrow);
+        Engine.Step(1);
+        World.Hold(30, KeyCode.UpArrow);
         Assert.Equal("Button 2", Selected());
         Tap(KeyCode.X);
         Tap(KeyCode.Z);
