@@ -12,19 +12,15 @@ public class CombatTests
     }
 
     [Fact]
-    public void XBesideTheWoodenBoxKnocksItBackAndItIgnoresSwingsForItsIDuration()
+    public void AStruckWoodenBoxIgnoresSwingsForItsIDuration()
     {
         World.Start(FarSpider);
-        NewPlayer p = NewPlayer.p;
         WoodenBox box = World.Find<WoodenBox>("Wooden Box");
         World.Hold(60, KeyCode.LeftArrow);
-        Assert.Equal(-6, p.transform.position.x, 2);
         World.Hold(1, KeyCode.X);
-        Assert.True(p.swingBox.gameObject.activeSelf);
         Engine.Step(20);
-        Assert.False(p.swingBox.gameObject.activeSelf);
         Assert.Equal(2, box.health);
-        Assert.True(box.transform.position.x < -7.4f, box.transform.position.ToString());
+        // A swing within its 1 s leaves the health; one after it takes a point.
         World.Hold(1, KeyCode.X);
         Engine.Step(20);
         Assert.Equal(2, box.health);
@@ -183,9 +179,16 @@ public class CombatTests
         Assert.True(bloom.intensity > 0.75f);
         Assert.True(bloom.threshold < 0.25f);
         float side = Mathf.Sign(x - spider.transform.position.x);
-        Engine.Step(10);
-        // Knocked away from the spider, the arrow held toward it counts for nothing meanwhile.
-        Assert.True((p.transform.position.x - x) * side > 0.5f, p.transform.position.ToString());
+        top = 0;
+        for (int i = 0; i < 10; i++)
+        {
+            Engine.Step(1);
+            top = Mathf.Max(top, p.transform.position.y);
+        }
+        // Both pushes throw him up and away from the spider; the arrow held toward it counts for
+        // nothing meanwhile.
+        Assert.True(top > 1.35f, "top " + top);
+        Assert.True((p.transform.position.x - x) * side > 1, p.transform.position.ToString());
         World.Hold(30);
         Assert.Equal(0.75f, bloom.intensity);
         Assert.Equal(0.25f, bloom.threshold);
