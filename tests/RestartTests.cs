@@ -1,8 +1,6 @@
 using UnityEngine;
 using Xunit;
 
-// No World.NoErrors here: on a restart InputHandler.Start adds its static bindings again and
-// throws, as it does in Unity, while the game goes on.
 public class RestartTests
 {
     // The start scene was loaded afresh: the old player is gone and a new one stands at the start.
@@ -41,6 +39,7 @@ public class RestartTests
         World.Hold(1, KeyCode.LeftAlt, KeyCode.Space);
         Engine.Step(40);
         AssertRestarted(old);
+        World.NoErrorsButRebinding();
     }
 
     [Fact]
@@ -65,5 +64,6 @@ public class RestartTests
         Input.SetAxis("Start", 0);
         Engine.Step(30);
         AssertRestarted(old);
+        World.NoErrorsButRebinding();
     }
 }
