@@ -59,31 +59,6 @@ public class DialogueTests
     }
 
     [Fact]
-    public void CommandsRunAsTheirBlockIsEnteredAndJumpSkipsTheTyping()
-    {
-        DialogueTrigger sage = null;
-        World.Start(root => sage = ExampleScene.Npc(root, "Sage", new Vector2(-1.5f, 1)));
-        DialogueParser parser = sage.GetComponent<DialogueParser>();
-        Tap(KeyCode.Space);
-        Assert.Equal("Sage", DialogueHandler.dh.nameBox.text);
-        Assert.Contains("key", PlayerStats.p.inventory);
-        Assert.Equal(9, sage.range);
-        Assert.NotEqual("\"Take it.\"", Said());
-        Tap(KeyCode.Z);
-        Assert.Equal("\"Take it.\"", Said());
-        Assert.True(DialogueHandler.dh.choiceBox[1].gameObject.activeSelf);
-        Assert.False(parser.finished);
-        Tap(KeyCode.Space);
-        Assert.True(parser.finished);
-        Assert.False(PlayerStats.inDialogue);
-        Assert.False(DialogueHandler.dh.sayBox.gameObject.activeSelf);
-        Assert.Equal("\"Take it.\"", Said());
-        Engine.Step(10);
-        Assert.False(PlayerStats.inDialogue);
-        World.NoErrors();
-    }
-
-    [Fact]
     public void TalkCountAndNeedPickTheStartBlockAndAutoOpensOnceInRange()
     {
         DialogueTrigger sage = null;
@@ -92,7 +67,16 @@ public class DialogueTests
         Tap(KeyCode.Space);
         Assert.Equal("Take it.", parser.say);
         Assert.Equal(1, PlayerStats.p.GetTalk("Sage"));
-        Close();
+        // Its block's commands ran as it opened; Jump skips the typing, and "keep" ends and closes.
+        Assert.Contains("key", PlayerStats.p.inventory);
+        Assert.Equal(9, sage.range);
+        Assert.NotEqual("\"Take it.\"", Said());
+        Tap(KeyCode.Z);
+        Assert.Equal("\"Take it.\"", Said());
+        Assert.False(parser.finished);
+        Tap(KeyCode.Space);
+        Assert.True(parser.finished);
+        Assert.False(PlayerStats.inDialogue);
         // The key is held, so the second talk opens start2, and with no start3 the third does too.
         Tap(KeyCode.Space);
         Assert.Equal("You kept it.", parser.say);

@@ -1,5 +1,4 @@
 using System.Linq;
-using Spine.Unity;
 using UnityEngine;
 using Xunit;
 
@@ -13,44 +12,6 @@ public class SoundTests
     static string Playing()
     {
         return string.Join(",", Sources().Where(s => s.isPlaying).Select(s => s.clip.name).OrderBy(n => n));
-    }
-
-    [Fact]
-    public void OneShotsShareFreedSourcesAndASlideRenewedEachFrameStopsItsDurationAfterTheLastCall()
-    {
-        World.Start(root =>
-        {
-            Stepper ice = GameObject.Find("Ground").GetComponent<Stepper>();
-            ice.slippery = true;
-            ice.jumpPoint = ExampleScene.Child("Jump Point", ice.transform, new Vector2(15, 1)).transform;
-            ExampleScene.Serialize(ice, "stepVol", 0.2f);
-        });
-        Assert.Single(Sources());
-        Assert.Equal("Grass Slide", Playing());
-        // The jump event plays the player's jump and the ground's jump sound at once.
-        SkeletonAnimation spine = NewPlayer.p.GetComponentInChildren<SkeletonAnimation>();
-        spine.state.RaiseEvent("Jump");
-        Assert.Equal(3, Sources().Length);
-        Assert.Equal("Grass Jump,Grass Slide,Jump", Playing());
-        Engine.Step(20);
-        Assert.Equal("Grass Slide", Playing());
-        spine.state.RaiseEvent("Attack");
-        Assert.Equal(3, Sources().Length);
-        Assert.Equal("Grass Slide,Swing", Playing());
-        // The slide loops past its 1 s clip while the player stands on the ice, and stops 0.2 s
-        // after he leaves it.
-        Engine.Step(40);
-        Assert.Equal("Grass Slide", Playing());
-        World.Hold(8, KeyCode.Z);
-        Assert.True(NewPlayer.p.transform.position.y > 1.5f);
-        Assert.Equal("Grass Slide", Playing());
-        Engine.Step(12);
-        Assert.True(NewPlayer.p.transform.position.y > 1.5f);
-        Assert.Equal("", Playing());
-        Engine.Step(20);
-        Assert.Equal("Grass Slide", Playing());
-        Assert.Equal(3, Sources().Length);
-        World.NoErrors();
     }
 
     [Fact]

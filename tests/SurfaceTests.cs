@@ -47,6 +47,10 @@ public class SurfaceTests
         Assert.Equal(new[] { "Grass Jump", "Jump" }, Playing().OrderBy(n => n));
         Engine.Step(20);
 
+        Raise("Attack");
+        Assert.Equal(new[] { "Swing" }, Playing());
+        Engine.Step(20);
+
         Raise("Slide");
         Assert.InRange(Particles("Grass Slide Emitter"), 10, 14);
         World.NoErrors();
@@ -66,11 +70,15 @@ public class SurfaceTests
         World.Start(root =>
         {
             Ice(root, new Vector2(4.25f, 0.5f), new Vector2(6.5f, 1), new Vector2(20, 20));
-            GameObject.Find("Player").transform.position = new Vector3(1, 3, 0);
+            GameObject.Find("Player").transform.position = new Vector3(1, 4, 0);
+            GameObject.Find("Player").GetComponent<NewPlayer>().maxSpeed = 12;
         }, 1);
         NewPlayer p = NewPlayer.p;
         SkeletonAnimation sa = p.GetComponentInChildren<SkeletonAnimation>();
-        World.Hold(25, KeyCode.RightArrow);
+        // Falling fast to the right, a last tap left turns him left before he lands on the ice.
+        World.Hold(12, KeyCode.RightArrow);
+        World.Hold(1, KeyCode.LeftArrow);
+        Engine.Step(5);
         Assert.True(p.step.slippery);
         Assert.Equal(2, p.transform.position.y, 2);
         float x = p.transform.position.x;

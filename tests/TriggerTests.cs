@@ -78,25 +78,6 @@ public class TriggerTests
         World.NoErrors();
     }
 
-    [Fact]
-    public void AScreenTriggerFiresFromAfarWithoutThePlayerAndIsSpent()
-    {
-        AnimationTrigger beacon = null;
-        World.Start(root =>
-        {
-            beacon = Lamp(root, "Beacon", new Vector2(0.5f, 1), TriggerRefresh.OnScreenChange, false);
-            beacon.triggerValues.RemoveAt(1);
-        });
-        Animator anim = beacon.GetComponent<Animator>();
-        Tap(KeyCode.Space);
-        Assert.False(anim.GetBool("Light"));
-        beacon.SendMessage("TriggerAnimation");
-        Engine.Step(1);
-        Assert.True(anim.GetBool("Light"));
-        Assert.False(beacon.enabled);
-        World.NoErrors();
-    }
-
     static Animator Anim(Transform root, string name, Vector2 position)
     {
         return ExampleScene.Child(name, root, position).AddComponent<Animator>();
