@@ -6,7 +6,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using UnityEngine.EventSystems;
 
-public class UIButton : MonoBehaviour {
+public class UIButton : MonoBehaviour, ISelectHandler, IDeselectHandler {
   UnityEngine.UI.Button button;
   Animator animator;
 

@@ -1,6 +1,7 @@
 // Stand-in for the Unity engine's UI, events and event system (UnityEngine.UI,
 // UnityEngine.Events, UnityEngine.EventSystems): text, images, buttons and UnityEvent. Nothing is
-// drawn; each keeps what the scripts set.
+// drawn; each keeps what the scripts set. Selecting a button reaches the components on it that
+// implement ISelectHandler / IDeselectHandler, as Unity's event system does.
 using System.Collections.Generic;
 
 namespace UnityEngine.Events
@@ -31,6 +32,16 @@ namespace UnityEngine.EventSystems
 {
     public class BaseEventData
     {
+    }
+
+    public interface ISelectHandler
+    {
+        void OnSelect(BaseEventData eventData);
+    }
+
+    public interface IDeselectHandler
+    {
+        void OnDeselect(BaseEventData eventData);
     }
 }
 
@@ -86,10 +97,28 @@ namespace UnityEngine.UI
             }
             if (current != null)
             {
-                current.SendMessage("OnDeselect", new BaseEventData());
+                Execute<IDeselectHandler>(current, h => h.OnDeselect(new BaseEventData()));
             }
             current = this;
-            SendMessage("OnSelect", new BaseEventData());
+            Execute<ISelectHandler>(this, h => h.OnSelect(new BaseEventData()));
+        }
+
+        static void Execute<T>(Selectable target, System.Action<T> call)
+        {
+            foreach (Component c in target.gameObject.components.ToArray())
+            {
+                if (c is T handler && !c.destroyed)
+                {
+                    try
+                    {
+                        call(handler);
+                    }
+                    catch (System.Exception e)
+                    {
+                        Debug.LogException(e);
+                    }
+                }
+            }
         }
     }
 
