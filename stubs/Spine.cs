@@ -1,6 +1,7 @@
 // Stand-in for the spine-unity runtime (Spine, Spine.Unity). Nothing is drawn: the animation
 // state records what each track plays, and the host raises an animation event by name where the
-// skeleton data would. The components hold the fields the scripts set on them.
+// skeleton data would; an exception in a handler is logged and the host goes on. The components
+// hold the fields the scripts set on them.
 using System.Collections.Generic;
 
 namespace Spine
@@ -71,7 +72,19 @@ namespace Spine
         /// <summary>The host's part: an event key of the skeleton data is reached on track 0.</summary>
         public void RaiseEvent(string eventName)
         {
-            Event?.Invoke(GetCurrent(0), new Spine.Event(new EventData(eventName)));
+            TrackEntry entry = GetCurrent(0);
+            Spine.Event e = new Spine.Event(new EventData(eventName));
+            foreach (TrackEntryEventDelegate handler in Event?.GetInvocationList() ?? new System.Delegate[0])
+            {
+                try
+                {
+                    handler(entry, e);
+                }
+                catch (System.Exception exception)
+                {
+                    UnityEngine.Debug.LogException(exception);
+                }
+            }
         }
     }
 
