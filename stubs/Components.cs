@@ -28,11 +28,7 @@ namespace UnityEngine
         }
     }
 
-    public class YieldInstruction
-    {
-    }
-
-    public class WaitForSeconds : YieldInstruction
+    public class WaitForSeconds
     {
         internal float seconds;
 
@@ -42,15 +38,15 @@ namespace UnityEngine
         }
     }
 
-    public class WaitForEndOfFrame : YieldInstruction
+    public class WaitForEndOfFrame
     {
     }
 
-    public class Coroutine : YieldInstruction
+    public class Coroutine
     {
     }
 
-    public class AsyncOperation : YieldInstruction
+    public class AsyncOperation
     {
         public bool isDone { get; internal set; }
         public bool allowSceneActivation { get; set; }
@@ -173,7 +169,6 @@ namespace UnityEngine
 
     public class TextMesh : Component
     {
-        public string text;
         public Color color = Color.white;
     }
 
@@ -185,7 +180,7 @@ namespace UnityEngine
         public Sprite(string name, Vector2 size)
         {
             this.name = name;
-            bounds = new Bounds(Vector3.zero, size);
+            bounds = new Bounds { size = size };
         }
     }
 

@@ -113,10 +113,6 @@ namespace UnityEngine
         public Transform transform { get; private set; }
         public GameObject gameObject { get { return this; } }
 
-        public GameObject() : this("New Game Object")
-        {
-        }
-
         public GameObject(string name, params Type[] components)
         {
             this.name = name;
@@ -269,7 +265,6 @@ namespace UnityEngine
         public string tag { get { return owner.tag; } set { owner.tag = value; } }
 
         public T GetComponent<T>() { return owner.GetComponent<T>(); }
-        public Component GetComponent(Type type) { return owner.GetComponent(type); }
         public T GetComponentInChildren<T>(bool includeInactive = false) { return owner.GetComponentInChildren<T>(includeInactive); }
         public T[] GetComponentsInChildren<T>(bool includeInactive = false) { return owner.GetComponentsInChildren<T>(includeInactive); }
         public Component[] GetComponentsInChildren(Type type, bool includeInactive = false) { return owner.GetComponentsInChildren(type, includeInactive); }
@@ -316,11 +311,6 @@ namespace UnityEngine
         public void CancelInvoke()
         {
             Engine.timers.RemoveAll(t => t.owner == this);
-        }
-
-        public void CancelInvoke(string methodName)
-        {
-            Engine.timers.RemoveAll(t => t.owner == this && t.method == methodName);
         }
 
         public Coroutine StartCoroutine(IEnumerator routine)

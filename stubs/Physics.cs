@@ -24,12 +24,9 @@ namespace UnityEngine
     public struct RaycastHit2D
     {
         public Collider2D collider;
-        public Vector2 point;
         public Vector2 normal;
         public float distance;
         public float fraction;
-
-        public static implicit operator bool(RaycastHit2D hit) { return hit.collider != null; }
     }
 
     public class Collider2D : Behaviour
@@ -113,7 +110,6 @@ namespace UnityEngine
             }
             hit.collider = box;
             hit.distance = near;
-            hit.point = origin + d * near;
             hit.normal = normal;
             hit.fraction = float.IsInfinity(maxDistance) || maxDistance <= 0 ? 0 : near / maxDistance;
             return true;

@@ -50,12 +50,7 @@ namespace UnityEngine.SceneManagement
 
         public static void LoadScene(int sceneBuildIndex)
         {
-            LoadScene(names[sceneBuildIndex]);
-        }
-
-        public static void LoadScene(string sceneName, LoadSceneMode mode = LoadSceneMode.Single)
-        {
-            queue.Add((sceneName, mode, new AsyncOperation()));
+            queue.Add((names[sceneBuildIndex], LoadSceneMode.Single, new AsyncOperation()));
         }
 
         public static AsyncOperation LoadSceneAsync(string sceneName, LoadSceneMode mode = LoadSceneMode.Single)

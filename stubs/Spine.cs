@@ -33,11 +33,8 @@ namespace Spine
 
     public class AnimationStateData
     {
-        public readonly Dictionary<(string, string), float> mixes = new Dictionary<(string, string), float>();
-
         public void SetMix(string fromName, string toName, float duration)
         {
-            mixes[(fromName, toName)] = duration;
         }
     }
 
