@@ -49,7 +49,7 @@ namespace UnityEngine
     public class AsyncOperation
     {
         public bool isDone { get; internal set; }
-        public bool allowSceneActivation { get; set; }
+        public bool allowSceneActivation { set { } }
     }
 
     public static class Time
@@ -88,7 +88,7 @@ namespace UnityEngine
 
     public static class Gizmos
     {
-        public static Color color { get; set; }
+        public static Color color { set { } }
         public static void DrawLine(Vector3 from, Vector3 to) { }
         public static void DrawWireSphere(Vector3 center, float radius) { }
         public static void DrawWireCube(Vector3 center, Vector3 size) { }
@@ -108,7 +108,7 @@ namespace UnityEngine
 
     public static class Cursor
     {
-        public static bool visible { get; set; } = true;
+        public static bool visible { set { } }
     }
 
     public static class Screen

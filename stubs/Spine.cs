@@ -45,7 +45,7 @@ namespace Spine
         readonly Dictionary<int, TrackEntry> tracks = new Dictionary<int, TrackEntry>();
 
         public AnimationStateData Data { get; } = new AnimationStateData();
-        public float TimeScale { get; set; } = 1;
+        public float TimeScale { set { } }
         public event TrackEntryEventDelegate Event;
 
         public TrackEntry SetAnimation(int trackIndex, string animationName, bool loop)
@@ -87,7 +87,7 @@ namespace Spine
 
     public class Skeleton
     {
-        public bool FlipX { get; set; }
+        public bool FlipX { set { } }
     }
 }
 
