@@ -20,7 +20,7 @@ namespace UnityEngine
     [AttributeUsage(AttributeTargets.Class, AllowMultiple = true, Inherited = true)]
     public class RequireComponent : Attribute
     {
-        public Type type;
+        internal Type type;
 
         public RequireComponent(Type type)
         {
@@ -69,7 +69,7 @@ namespace UnityEngine
             logs.Add(message + "");
         }
 
-        public static void LogWarning(object message)
+        internal static void LogWarning(object message)
         {
             logs.Add("Warning: " + message);
         }
@@ -80,7 +80,7 @@ namespace UnityEngine
             Console.Error.WriteLine("Error: " + message);
         }
 
-        public static void LogException(Exception exception)
+        internal static void LogException(Exception exception)
         {
             LogError(exception);
         }
@@ -276,7 +276,7 @@ namespace UnityEngine
     {
         public string text { get; private set; }
 
-        public TextAsset(string text)
+        internal TextAsset(string text)
         {
             this.text = text;
         }

@@ -41,7 +41,7 @@ namespace UnityEngine
         static int assetDepth;
         static Dictionary<(Type, string, bool), MethodInfo> messages = new Dictionary<(Type, string, bool), MethodInfo>();
 
-        public static int frameCount { get; private set; }
+        static int frameCount;
 
         /// <summary>Destroys everything and starts the clock, input, scenes and logs afresh.</summary>
         public static void Reset()
@@ -177,7 +177,7 @@ namespace UnityEngine
         }
 
         /// <summary>Objects made inside the action wake together when it ends, as a loaded scene does.</summary>
-        public static void Build(Action build)
+        internal static void Build(Action build)
         {
             batch++;
             try

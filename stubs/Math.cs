@@ -147,9 +147,9 @@ namespace UnityEngine
 
     public struct Quaternion
     {
-        public float x, y, z, w;
+        internal float x, y, z, w;
 
-        public Quaternion(float x, float y, float z, float w)
+        internal Quaternion(float x, float y, float z, float w)
         {
             this.x = x;
             this.y = y;
@@ -178,7 +178,7 @@ namespace UnityEngine
         }
 
         // The scripts turn things about z only, so the angles are read as a turn about z.
-        public Vector3 eulerAngles
+        internal Vector3 eulerAngles
         {
             get
             {
@@ -187,7 +187,7 @@ namespace UnityEngine
             }
         }
 
-        public static Quaternion Inverse(Quaternion q)
+        internal static Quaternion Inverse(Quaternion q)
         {
             return new Quaternion(-q.x, -q.y, -q.z, q.w);
         }
@@ -221,7 +221,7 @@ namespace UnityEngine
     {
         public const float PI = (float)Math.PI;
         public const float Rad2Deg = 180f / PI;
-        public const float Deg2Rad = PI / 180f;
+        internal const float Deg2Rad = PI / 180f;
         public const float Infinity = float.PositiveInfinity;
 
         public static float Min(float a, float b) { return a < b ? a : b; }
@@ -249,7 +249,8 @@ namespace UnityEngine
 
     public struct Color
     {
-        public float r, g, b, a;
+        internal float r, g, b;
+        public float a;
 
         public Color(float r, float g, float b, float a = 1)
         {
@@ -300,7 +301,7 @@ namespace UnityEngine
 
     public struct Bounds
     {
-        public Vector3 size;
+        internal Vector3 size;
 
         public Vector3 extents { get { return size * 0.5f; } }
     }

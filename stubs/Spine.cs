@@ -10,7 +10,7 @@ namespace Spine
     {
         public string Name { get; private set; }
 
-        public EventData(string name)
+        internal EventData(string name)
         {
             Name = name;
         }
@@ -20,7 +20,7 @@ namespace Spine
     {
         public EventData Data { get; private set; }
 
-        public Event(EventData data)
+        internal Event(EventData data)
         {
             Data = data;
         }
@@ -97,10 +97,7 @@ namespace Spine.Unity
 
     public class SkeletonRenderer : MonoBehaviour
     {
-        [System.NonSerialized]
-        public Skeleton skeleton = new Skeleton();
-
-        public Skeleton Skeleton { get { return skeleton; } }
+        public Skeleton Skeleton { get; } = new Skeleton();
     }
 
     public class SkeletonAnimation : SkeletonRenderer
