@@ -50,7 +50,7 @@ namespace UnityEngine.SceneManagement
 
         public static void LoadScene(int sceneBuildIndex)
         {
-            queue.Add((names[sceneBuildIndex], LoadSceneMode.Single, new AsyncOperation()));
+            LoadSceneAsync(names[sceneBuildIndex]);
         }
 
         public static AsyncOperation LoadSceneAsync(string sceneName, LoadSceneMode mode = LoadSceneMode.Single)
