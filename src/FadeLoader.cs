@@ -18,6 +18,7 @@ public class FadeLoader : MonoBehaviour {
     public static bool isLoading;
     static bool isPreloading;
     static AsyncOperation async;
+    static IEnumerator preloading, loading;
     public static string activeScene;
     public static List<Trigger> SceneRefreshTriggers = new List<Trigger>();
     public static List<Trigger> ScreenRefreshTriggers = new List<Trigger>();
@@ -62,7 +63,8 @@ public class FadeLoader : MonoBehaviour {
         }
 
         if (!isPreloading) {
-            fl.StartCoroutine(PreloadCoroutine());
+            preloading = PreloadCoroutine();
+            fl.StartCoroutine(preloading);
         }
     }
 
@@ -122,9 +124,10 @@ public class FadeLoader : MonoBehaviour {
         fadeInDuration = fadeIn;
 
         if (isLoading) {
-            fl.StopAllCoroutines();
+            fl.StopCoroutine(loading);
         }
-        fl.StartCoroutine(LoadCoroutine());
+        loading = LoadCoroutine();
+        fl.StartCoroutine(loading);
     }
 
     static IEnumerator LoadCoroutine() {
@@ -162,7 +165,8 @@ public class FadeLoader : MonoBehaviour {
 
         // start preloading
         if (isPreloading) {
-            fl.StopCoroutine(PreloadCoroutine());
+            fl.StopCoroutine(preloading);
+            isPreloading = false;
         }
         TriggerPreloads();
 
@@ -207,7 +211,7 @@ public class FadeLoader : MonoBehaviour {
 
     static void RefreshSceneTriggers() {
         foreach (Trigger t in SceneRefreshTriggers) {
-            if (t.isVisual) t.enabled = true;
+            if (t && t.isVisual) t.enabled = true;
             if (t) t.gameObject.SetActive(true);
         }
         SceneRefreshTriggers.Clear();
@@ -215,7 +219,7 @@ public class FadeLoader : MonoBehaviour {
 
     public static void RefreshScreenTriggers() {
         foreach (Trigger t in ScreenRefreshTriggers) {
-            if (t.isVisual) t.enabled = true;
+            if (t && t.isVisual) t.enabled = true;
             if (t) t.gameObject.SetActive(true);
         }
         ScreenRefreshTriggers.Clear();
@@ -234,6 +238,9 @@ public class FadeLoader : MonoBehaviour {
         sceneLinks.Clear();
         allLoadedScenes.Clear();
         loadQueue.Clear();
+        isLoading = isPreloading = false;
+        SceneRefreshTriggers.Clear();
+        ScreenRefreshTriggers.Clear();
         GameMaster.frameActivators.Clear();
         CameraMovement.onSceneChange = null;
         PlayerStats.inDialogue = false;

@@ -83,6 +83,25 @@ public class SceneTests
     }
 
     [Fact]
+    public void ALoadStartedAgainWhileScenesPreloadStillArrives()
+    {
+        World.Start(root =>
+        {
+            for (int i = 0; i < 31; i++)
+            {
+                string scene = i == 15 ? "Cave" : "Room " + i;
+                Link(root, new Vector2(-30, 1), scene, Vector2.zero);
+                SceneManager.Register(scene, r => Link(r, Vector2.zero, ExampleScene.Name, Vector2.zero));
+            }
+        }, 14);
+        FadeLoader.Load("Cave", new Vector2(90, 1.5f), 0, 0);
+        FadeLoader.Load("Cave", new Vector2(90, 1.5f), 0, 0);
+        Engine.Step(60);
+        Assert.Equal(90, NewPlayer.p.transform.position.x);
+        World.NoErrors();
+    }
+
+    [Fact]
     public void ATransitionWithinTheSceneFadesTheScreensAndAScreenChangeBringsBackItsTriggers()
     {
         Trigger sceneOnce = null, visual = null;
