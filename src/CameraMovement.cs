@@ -60,7 +60,15 @@ public class CameraMovement : MonoBehaviour {
     public void SetGlobal() {
       if (!(bool) (Object) GameObject.Find("Global Parallax"))
         return;
-      foreach (Transform transform in GameObject.Find("Global Parallax").transform)
+      // Groups are flattened as SetParallax flattens them, so each layer has its origin.
+      List<Transform> globalLayers = new List<Transform>();
+      foreach (Transform transform in GameObject.Find("Global Parallax").transform) {
+        if (transform.tag == "ParallaxGroup" && transform.position.z >= this.camset.orthoZero)
+          this.RecursiveAdd(transform, globalLayers);
+        else
+          globalLayers.Add(transform);
+      }
+      foreach (Transform transform in globalLayers)
         this.GetComponent<CameraSettings>().layerOrigins.Add(new Vector3(transform.position.x, transform.position.y, 0.0f));
     }
 
@@ -88,6 +96,7 @@ public class CameraMovement : MonoBehaviour {
         this.SetParallax(sb.gameObject);
       else {
         this.SetParallax(GameObject.Find("Global Parallax"));
+        this.SetCamPos(active.lastCamPos);
         this.camset.UpdateParallax();
       }
       Debug.Log("Setting to " + (this.active.center + this.active.focusOffset));
@@ -134,6 +143,8 @@ public class CameraMovement : MonoBehaviour {
       }
       this.currentParallax = go;
       this.camset.layers = new List<Transform>();
+      if ((Object) go == (Object) null)
+        return;
       // Children are copied first because the loop reparents some of them, which changes go's
       // child list.
       List<Transform> transformList = new List<Transform>();
@@ -159,7 +170,7 @@ public class CameraMovement : MonoBehaviour {
           container.transform.localScale = Vector3.one * (1f + scale);
           this.camset.layers.Add(container.transform);
         } else if (transform.tag == "ParallaxGroup")
-          this.RecursiveAdd(transform);
+          this.RecursiveAdd(transform, this.camset.layers);
         else
           this.camset.layers.Add(transform);
       }
@@ -169,12 +180,12 @@ public class CameraMovement : MonoBehaviour {
     /// Flattens nested ParallaxGroup children into layers; a tagged child with no children is added
     /// as a layer itself.
     /// </summary>
-    private void RecursiveAdd(Transform t) {
+    private void RecursiveAdd(Transform t, List<Transform> layers) {
       foreach (Transform t1 in t) {
         if (t1.childCount > 0 && t1.tag == "ParallaxGroup")
-          this.RecursiveAdd(t1);
+          this.RecursiveAdd(t1, layers);
         else
-          this.camset.layers.Add(t1);
+          layers.Add(t1);
       }
     }
 

@@ -128,12 +128,14 @@ public class CameraTests
         Transform sky = null;
         World.Start(root =>
         {
-            // The scene's camera starts at the box's centre.
-            GameObject.Find("Main Camera").transform.position = new Vector3(0, 4, 0);
             Transform global = ExampleScene.Child("Global Parallax", root, Vector2.zero).transform;
             sky = root.Find("ScreenBox/Background");
             sky.SetParent(global);
             sky.gameObject.SetActive(false);
+            Transform group = ExampleScene.Child("Hills", global, Vector2.zero).transform;
+            group.tag = "ParallaxGroup";
+            ExampleScene.Child("Near", group, Vector2.zero);
+            ExampleScene.Child("Far", group, Vector2.zero);
         });
         // The global layer sits at its origin plus depth x the camera's position.
         Assert.True(sky.gameObject.activeSelf);
@@ -143,6 +145,10 @@ public class CameraTests
         Assert.True(Camera.main.transform.position.x > 0.5f);
         Assert.Equal(0.5f * Camera.main.transform.position.x, sky.position.x, 2);
         Assert.Equal(4 + 0.5f * Camera.main.transform.position.y, sky.position.y, 2);
+        World.NoErrors();
+
+        // No layers and no global parallax.
+        World.Start(root => root.Find("ScreenBox/Background").SetParent(root));
         World.NoErrors();
     }
 }
