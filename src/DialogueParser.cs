@@ -70,7 +70,11 @@ public class DialogueParser : MonoBehaviour
         if (!valid)
         {
             // Otherwise the count is lowered and the search runs again, so the latest earlier
-            // block that qualifies is used.
+            // block that qualifies is used. When not even start1 qualifies, nothing opens.
+            if (PlayerStats.p.GetTalk(npcName) < 1)
+            {
+                return;
+            }
             PlayerStats.p.IncTalk(npcName, -1);
             EnterDialogue(enterSound);
         }

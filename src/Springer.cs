@@ -30,7 +30,7 @@ public class Springer : MonoBehaviour {
   }
 
   public void SpringStep(float target, float vClamp = 0f, float cMax = 9999f) {
-    float a = 1 + 2 * Time.deltaTime * zeta * omega;
+    float a = 1 + 2 * Time.fixedDeltaTime * zeta * omega;
     float b = Time.fixedDeltaTime * oo;
     float c = Time.fixedDeltaTime * b;
     float d = 1f / (a + c);
@@ -48,8 +48,8 @@ public class Springer : MonoBehaviour {
       v = (newV * d);
     }
     
-    // While current is above cMax, it keeps stepping toward the same target.
-    if (current > cMax) {
+    // While current is above cMax, it keeps stepping toward the same target, if that lies below.
+    if (current > cMax && target < cMax) {
       SpringStep (target, vClamp, cMax);
     }
   }

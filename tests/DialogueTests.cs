@@ -61,8 +61,15 @@ public class DialogueTests
     [Fact]
     public void TalkCountAndNeedPickTheStartBlockAndAutoOpensOnceInRange()
     {
-        DialogueTrigger sage = null;
-        World.Start(root => sage = ExampleScene.Npc(root, "Sage", new Vector2(-1.5f, 1)));
+        DialogueTrigger sage = null, guard = null;
+        World.Start(root =>
+        {
+            sage = ExampleScene.Npc(root, "Sage", new Vector2(-1.5f, 1));
+            guard = ExampleScene.Npc(root, "Guard", new Vector2(-30, 1));
+        });
+        // No start block qualifies: nothing opens.
+        guard.GetComponent<DialogueParser>().EnterDialogue(null);
+        Assert.False(PlayerStats.inDialogue);
         DialogueParser parser = sage.GetComponent<DialogueParser>();
         Tap(KeyCode.Space);
         Assert.Equal("Take it.", parser.say);

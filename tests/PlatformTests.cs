@@ -50,6 +50,8 @@ public class PlatformTests
         float turn = (4 - 0.25f) / Mathf.PI * 360 % 360;
         Assert.Equal(turn, mp.leftGear.localEulerAngles.z, 0);
         Assert.Equal(360 - turn, mp.rightGear.localEulerAngles.z, 0);
+        // A target above the cap.
+        mp.SpringStep(6, 0, 3);
         World.NoErrors();
     }
 
