@@ -39,7 +39,7 @@ public class InputHandler : MonoBehaviour {
 
     void Start() {
         control = ControlType.PC;//set default control
-        SetupDictionaries();//create the output translation dictionarys
+        if (xboxBindings.Count == 0) SetupDictionaries();//create the output translation dictionarys once, they are static
         gamepadVals = typeof(GamepadState).GetFields();//get input values to translate
         for (int i = 0; i < gamepadVals.Length; i++) {
             fieldNames.Add(gamepadVals[i].Name);//add input names to list
@@ -140,7 +140,7 @@ public class InputHandler : MonoBehaviour {
 
     void CheckInputType() {
         string[] joysticks = Input.GetJoystickNames();//get joystick names
-        if (joysticks.Length > 0) {
+        if (joysticks.Length > 0 && joysticks[0] != string.Empty) {
             if (joysticks[0].ToLower().Contains("xbox")) {
                 control = ControlType.Xbox;
             } else {

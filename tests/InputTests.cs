@@ -42,7 +42,8 @@ public class InputTests
     [Fact]
     public void TheKeyboardAndAnXboxJoystickBothDriveThePlayer()
     {
-        Start();
+        // An unplugged pad leaves an empty name.
+        Start("");
         Assert.Equal("Action - PC", Skin());
         NewPlayer p = NewPlayer.p;
         World.Hold(20, KeyCode.RightArrow, KeyCode.Z);

@@ -105,7 +105,7 @@ public class IntroTests
         Assert.Equal(0, NewPlayer.p.transform.position.x, 1);
         Assert.Empty(Object.FindObjectsOfType<DemoEnder>());
         Assert.True(Camera.main.GetComponent<CameraMovement>().enabled);
-        World.NoErrorsButRebinding();
+        World.NoErrors();
     }
 
     [Fact]

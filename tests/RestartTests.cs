@@ -39,7 +39,7 @@ public class RestartTests
         World.Hold(1, KeyCode.LeftAlt, KeyCode.Space);
         Engine.Step(40);
         AssertRestarted(old);
-        World.NoErrorsButRebinding();
+        World.NoErrors();
     }
 
     [Fact]
@@ -64,6 +64,6 @@ public class RestartTests
         Input.SetAxis("Start", 0);
         Engine.Step(30);
         AssertRestarted(old);
-        World.NoErrorsButRebinding();
+        World.NoErrors();
     }
 }

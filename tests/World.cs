@@ -82,11 +82,4 @@ public static class World
     {
         Assert.DoesNotContain(Debug.logs, l => l.StartsWith("Error: "));
     }
-
-    /// <summary>No script threw but InputHandler.SetupDictionaries: on a restart its Start adds the
-    /// static bindings again and throws, as it does in Unity, while the game goes on.</summary>
-    public static void NoErrorsButRebinding()
-    {
-        Assert.DoesNotContain(Debug.logs, l => l.StartsWith("Error: ") && !(l.StartsWith("Error: System.ArgumentException: An item with the same key") && l.Contains("at InputHandler.SetupDictionaries()")));
-    }
 }
