@@ -27,6 +27,7 @@ public class AnimationTrigger : Trigger {
 
   public override void OnEnable () {
     p = GameObject.Find("Player").transform;
+    anim = GetComponent<Animator> ();
     hasBeenTriggered = false;
     if (refresh < TriggerRefresh.OnScreenChange && PlayerStats.FindTrigger(this)) {
       // Normalized time 1 puts layer 0 at the last frame of the clip.

@@ -8,6 +8,6 @@ public class MegaDoorTeleporter : MonoBehaviour
     public void TeleportPlayer()
     {
         NewPlayer.p.disabled = false;
-        target.position = NewPlayer.p.transform.position;
+        NewPlayer.p.Teleport(target.position);
     }
 }

@@ -63,12 +63,12 @@ public class StepperLibrary : MonoBehaviour {
         List<GameObject> prefabs = new List<GameObject>();
 
         //this stuff is a little bit funky but it allows for keeping all particles for a material in one list incase of multiple particles (mist, scrape, slide, etc.)
-        followers.Add(s.particlePrefab.GetComponent<BoneFollower>());
         prefabs.Add(Instantiate(s.particlePrefab, NewPlayer.p.transform).gameObject);//all material follow particles location on skeleton
+        followers.Add(prefabs[0].GetComponent<BoneFollower>());
         prefabs[0].name = s.name + " Emitter";
         if (makeSlideEmitter) {
-            followers.Add(s.slidePrefab.GetComponent<BoneFollower>());
             prefabs.Add(Instantiate(s.slidePrefab, NewPlayer.p.transform).gameObject);
+            followers.Add(prefabs[1].GetComponent<BoneFollower>());
             prefabs[1].name = s.name + " Slide Emitter";
         }
 

@@ -24,7 +24,7 @@ public class SurfaceTests
     [Fact]
     public void AnimationEventsPlayTheSurfaceSoundsAndParticles()
     {
-        World.Start(null, 1);
+        World.Start(root => World.Find<StepperLibrary>("_GameMaster").stepperPresets[0].slidePrefab.gameObject.AddComponent<BoneFollower>(), 1);
         Raise("Footstep");
         Assert.Empty(Playing());
         Engine.Step(30);
@@ -53,6 +53,7 @@ public class SurfaceTests
 
         Raise("Slide");
         Assert.InRange(Particles("Grass Slide Emitter"), 10, 14);
+        Assert.Equal("Base", NewPlayer.p.transform.Find("Grass Slide Emitter").GetComponent<BoneFollower>().boneName);
         World.NoErrors();
     }
 

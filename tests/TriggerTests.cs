@@ -72,9 +72,10 @@ public class TriggerTests
         lamp.gameObject.SetActive(true);
         Assert.Equal("Animation", anim.playing);
         Assert.Equal(1f, anim.playingTime);
+        Animator copy = Object.Instantiate(lamp.gameObject).GetComponent<Animator>();
         Engine.Step(2);
         Tap(KeyCode.Space);
-        Assert.False(anim.GetBool("Light"));
+        Assert.False(anim.GetBool("Light") || copy.GetBool("Light"));
         World.NoErrors();
     }
 
@@ -136,6 +137,7 @@ public class TriggerTests
         // The opening animation's last event teleports, and the player moves again.
         World.Find<Animator>("Mega Door").SendMessage("TeleportPlayer");
         Assert.False(NewPlayer.p.disabled);
+        Assert.Equal(-16, NewPlayer.p.transform.position.x);
         World.NoErrors();
     }
 
