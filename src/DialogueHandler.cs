@@ -176,6 +176,7 @@ public class DialogueHandler : MonoBehaviour
             else
             {
                 SetSprite(selectBox[i], choiceBox[i], defaultSprite);
+                selectBox[i].transform.localScale = Vector3.one;
             }
         }
         changing = true;

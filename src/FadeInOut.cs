@@ -31,9 +31,11 @@ public class FadeInOut : MonoBehaviour
 
         if (t < fadeDuration)
             sr.color = new Color(1, 1, 1, t / fadeDuration);
-        else if (t > stayFor && t < stayFor + fadeDuration)
+        else if (t <= stayFor)
+            sr.color = new Color(1, 1, 1, 1);
+        else if (t < stayFor + fadeDuration)
             sr.color = new Color(1, 1, 1, 1 - ((t - stayFor) / fadeDuration));
-        else if (t > stayFor + fadeDuration)
-            return;
+        else
+            sr.color = new Color(1, 1, 1, 0);
     }
 }

@@ -147,7 +147,7 @@ public class OldInputHandler : MonoBehaviour {
                 if (moveFinger > -1) {//check for active movement finger
                     if (Input.touches[i].fingerId == moveFinger) {
                         float mod = Screen.width / 32f;//threshold for movement
-                        float correctedPos = Mathf.Min(mod, Input.touches[i].position.x - movePoint.x);//position on touch pad
+                        float correctedPos = Mathf.Clamp(Input.touches[i].position.x - movePoint.x, -mod, mod);//position on touch pad
                         return Mathf.Round(correctedPos / mod);//return value between -1 and 1
                     }
                 } else {//movement finger not set

@@ -307,9 +307,10 @@ public class PhysicsBase : MonoBehaviour
                     }
 
 
-                    hit = raycasters[i].Raycast(pos + raycasters[i].mainOrigin, raycasters[i].mainDirection, ignoreLayers);
+                    hit = raycasters[i].Raycast(pos + raycasters[i].mainOrigin + n, raycasters[i].mainDirection, ignoreLayers);
                     if (hit.collider == null)
                     {
+                        normalEffects[i] = Vector2.zero;
                         continue;
                     }
                 }
