@@ -44,7 +44,7 @@ public class OldInputHandler : MonoBehaviour {
         }
 
         //demostuff
-        if (Input.GetJoystickNames().Length > 0) {
+        if (HasJoystick()) {
             lastFrameInputs[0] = Input.GetAxis("A") > 0;//a
             lastFrameInputs[1] = Input.GetAxis("B") > 0;//b
             lastFrameInputs[2] = Input.GetAxis("X") > 0;//x
@@ -62,22 +62,27 @@ public class OldInputHandler : MonoBehaviour {
     static int jumpThreshold = 20;
     static float holdTime = 0.5f;//min amount of time to hold before giving hold output
 
+    static bool HasJoystick() {
+        string[] joysticks = Input.GetJoystickNames();
+        return joysticks.Length > 0 && joysticks[0] != string.Empty;//an unplugged pad leaves an empty name
+    }
+
     public static bool GetLeft() {
-        if (Input.GetJoystickNames().Length > 0) {
+        if (HasJoystick()) {
             return Input.GetAxis("Horizontal") < -deadzone;//joystick
         }
         return Input.GetKey(KeyCode.A) || Input.GetKey(KeyCode.LeftArrow);//keyboard
     }
 
     public static bool GetRight() {
-        if (Input.GetJoystickNames().Length > 0) {
+        if (HasJoystick()) {
             return Input.GetAxis("Horizontal") > deadzone;//joystick
         }
         return Input.GetKey(KeyCode.D) || Input.GetKey(KeyCode.RightArrow);//keyboard
     }
 
     public static bool GetUp() {
-        if (Input.GetJoystickNames().Length > 0) {//only using xbox a, b, x, y for up, down and interact
+        if (HasJoystick()) {//only using xbox a, b, x, y for up, down and interact
             if (PlayerStats.inDialogue) {//dialogue changes control behavior
                 return Input.GetAxis("Vertical") < -deadzone;
             } else {
@@ -88,7 +93,7 @@ public class OldInputHandler : MonoBehaviour {
     }
 
     public static bool GetDown() {
-        if (Input.GetJoystickNames().Length > 0) {
+        if (HasJoystick()) {
             return Input.GetAxis("Vertical") > deadzone;
         }
         return Input.GetKey(KeyCode.S) || Input.GetKey(KeyCode.DownArrow);
@@ -103,7 +108,7 @@ public class OldInputHandler : MonoBehaviour {
     }
 
     public static bool GetUpDown() {
-        if (Input.GetJoystickNames().Length > 0) {
+        if (HasJoystick()) {
             if (PlayerStats.inDialogue) {
                 return GetUp() && !lastFrameInputs[4];//difference between this frame and last frame value
             }
@@ -114,7 +119,7 @@ public class OldInputHandler : MonoBehaviour {
     }
 
     public static bool GetDownDown() {
-        if (Input.GetJoystickNames().Length > 0 && PlayerStats.inDialogue) {
+        if (HasJoystick() && PlayerStats.inDialogue) {
             return GetDown() && !lastFrameInputs[5];
         }
         return Input.GetKeyDown(KeyCode.S) || Input.GetKeyDown(KeyCode.DownArrow);
@@ -130,7 +135,7 @@ public class OldInputHandler : MonoBehaviour {
 
     public static bool GetActionDown() {
         bool d = false;
-        if (Input.GetJoystickNames().Length > 0) {
+        if (HasJoystick()) {
             d = (Input.GetAxis("B") > 0 && !lastFrameInputs[1]) || (Input.GetAxis("X") > 0 && !lastFrameInputs[2]) || (Input.GetAxis("Y") > 0 && !lastFrameInputs[3]);//current frame value and last frame value
             if (PlayerStats.inDialogue) {
                 d = d || (Input.GetAxis("A") > 0 && !lastFrameInputs[0]);//dialogue check

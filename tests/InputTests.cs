@@ -45,6 +45,8 @@ public class InputTests
         // An unplugged pad leaves an empty name.
         Start("");
         Assert.Equal("Action - PC", Skin());
+        World.Hold(1, KeyCode.UpArrow);
+        Assert.True(OldInputHandler.GetUp());
         NewPlayer p = NewPlayer.p;
         World.Hold(20, KeyCode.RightArrow, KeyCode.Z);
         Assert.True(p.transform.position.x > 1);
