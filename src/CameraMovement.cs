@@ -44,11 +44,11 @@ public class CameraMovement : MonoBehaviour {
     /// GameObject.
     /// </summary>
     private void Start() {
-      if ((Object) c == (Object) null) {
-        DontDestroyOnLoad((Object) this);
+      if (c == null) {
+        DontDestroyOnLoad(this);
         c = this;
       } else
-        Destroy((Object) this.gameObject);
+        Destroy(this.gameObject);
       this.player = GameObject.Find("Player").GetComponent<NewPlayer>();
       this.camset = this.GetComponent<CameraSettings>();
       // orthographicSize is half the view height, so size holds the full view in world units.
@@ -58,7 +58,7 @@ public class CameraMovement : MonoBehaviour {
     }
 
     public void SetGlobal() {
-      if (!(bool) (Object) GameObject.Find("Global Parallax"))
+      if (!GameObject.Find("Global Parallax"))
         return;
       // Groups are flattened as SetParallax flattens them, so each layer has its origin.
       List<Transform> globalLayers = new List<Transform>();
@@ -73,13 +73,13 @@ public class CameraMovement : MonoBehaviour {
     }
 
     private void Update() {
-      if (!(bool) (Object) this.active)
+      if (!this.active)
         return;
       this.MoveCamera(true);
     }
 
     public void SetActive(ScreenBox sb) {
-      if ((Object) this.active == (Object) sb)
+      if (this.active == sb)
         return;
       FadeLoader.RefreshScreenTriggers();
       this.active = sb;
@@ -92,7 +92,7 @@ public class CameraMovement : MonoBehaviour {
       // and Max both return the center, which locks that axis.
       this.min = new Vector2(Mathf.Min(this.active.center.x - (this.active.width - this.size.x) / 2f, this.active.center.x), Mathf.Min(this.active.center.y - (this.active.height - this.size.y) / 2f, this.active.center.y));
       this.max = new Vector2(Mathf.Max(this.active.center.x + (this.active.width - this.size.x) / 2f, this.active.center.x), Mathf.Max(this.active.center.y + (this.active.height - this.size.y) / 2f, this.active.center.y));
-      if ((double) sb.transform.childCount > 0.0)
+      if (sb.transform.childCount > 0)
         this.SetParallax(sb.gameObject);
       else {
         this.SetParallax(GameObject.Find("Global Parallax"));
@@ -130,20 +130,20 @@ public class CameraMovement : MonoBehaviour {
       // The factor is a per-frame share of the remaining distance: at 60 fps, an easing of 0.25
       // gives about 0.004 and an easing of 5 gives about 0.08.
       if (lerp)
-          camTarget = Vector2.Lerp((Vector2) Camera.main.transform.position, camTarget, Time.deltaTime * (this.playerOffset != Vector2.zero ? this.offsetCameraEasing : this.cameraEasing));
-      this.SetCamPos((Vector3) camTarget);
+          camTarget = Vector2.Lerp(Camera.main.transform.position, camTarget, Time.deltaTime * (this.playerOffset != Vector2.zero ? this.offsetCameraEasing : this.cameraEasing));
+      this.SetCamPos(camTarget);
     }
 
     private void SetParallax(GameObject go) {
-      if ((Object) this.currentParallax != (Object) null && this.currentParallax.Equals((object) go))
+      if (this.currentParallax != null && this.currentParallax.Equals(go))
         return;
-      if ((Object) this.currentParallax != (Object) null) {
+      if (this.currentParallax != null) {
         foreach (Transform transform in this.currentParallax.transform)
           transform.gameObject.SetActive(false);
       }
       this.currentParallax = go;
       this.camset.layers = new List<Transform>();
-      if ((Object) go == (Object) null)
+      if (go == null)
         return;
       // Children are copied first because the loop reparents some of them, which changes go's
       // child list.
@@ -154,13 +154,13 @@ public class CameraMovement : MonoBehaviour {
         transform.gameObject.SetActive(true);
         // Layers in front of orthoZero get a scaled container; the name check stops an existing
         // container from being wrapped again when the box is revisited.
-        if ((double) transform.position.z < (double) this.camset.orthoZero && transform.name != "ProceduralForegroundContainer") {
+        if (transform.position.z < this.camset.orthoZero && transform.name != "ProceduralForegroundContainer") {
           // With orthoZero 0, orthoBack 30 and z -6, depth is 0.2; for a box 60 wide and a view 20
           // wide, extraWidth is 8 and the scale is 1 + 8/60, about 1.13.
           float depth = (this.camset.orthoZero - transform.position.z) / (this.camset.orthoBack - this.camset.orthoZero);
           float extraWidth = depth * (this.active.width - this.size.x);
           float extraHeight = depth * (this.active.height - this.size.y);
-          bool widthDominant = (double) extraWidth > (double) extraHeight;
+          bool widthDominant = extraWidth > extraHeight;
           GameObject container = new GameObject("ProceduralForegroundContainer");
           container.transform.SetParent(go.transform);
           container.transform.localPosition = new Vector3(0.0f, 0.0f, transform.position.z);

@@ -34,7 +34,7 @@ public class CameraSettings : MonoBehaviour {
     private Vector3 prevCamPos;
 
     private void Start() {
-        if (!(bool) (Object) cam)
+        if (!cam)
             cam = this;
         defaultOrtho = Camera.main.orthographicSize;
         // The camera is placed at z orthoFront - orthoZero, which is -10 with the defaults.
@@ -69,12 +69,12 @@ public class CameraSettings : MonoBehaviour {
         Vector3 delta = Camera.main.transform.position - this.prevCamPos;
         Vector3 planarDelta = new Vector3(delta.x, delta.y, 0.0f);
         for (int index = 0; index < this.layers.Count; ++index) {
-            if (!(bool) (Object) this.layers[index])
+            if (!this.layers[index])
                 continue;
             // With the defaults, z 15 gives 0.5, so the layer follows half the camera motion and
             // appears to scroll at half speed; z 30 gives 1 and the layer stays fixed on screen;
             // negative z moves against the camera.
-            float depthFactor = ((float) this.layers[index].position.z - this.orthoZero) / (this.orthoBack - this.orthoZero);
+            float depthFactor = (this.layers[index].position.z - this.orthoZero) / (this.orthoBack - this.orthoZero);
             this.layers[index].position = this.layers[index].position + Vector3.Scale(planarDelta, new Vector2(depthFactor * this.xScaling, depthFactor * this.yScaling));
         }
     }
@@ -93,8 +93,8 @@ public class CameraSettings : MonoBehaviour {
             // layerOrigins needs an entry for every index of layers; z comes from the layer
             // itself.
             Vector3 camPos = Vector3.Scale(Camera.main.transform.position, new Vector3(1f, 1f, 0.0f));
-            float depthFactor = ((float) this.layers[index].position.z - this.orthoZero) / (this.orthoBack - this.orthoZero);
-            Vector3 offset = new Vector3(camPos.x * depthFactor * this.xScaling, camPos.y * depthFactor * this.yScaling, (float) this.layers[index].position.z);
+            float depthFactor = (this.layers[index].position.z - this.orthoZero) / (this.orthoBack - this.orthoZero);
+            Vector3 offset = new Vector3(camPos.x * depthFactor * this.xScaling, camPos.y * depthFactor * this.yScaling, this.layers[index].position.z);
             this.layers[index].position = offset + this.layerOrigins[index];
         }
     }

@@ -12,11 +12,11 @@ public class ChangeSortingLayer : MonoBehaviour {
     private int sortingOrder;
 
     private void Start() {
-      if ((Object) this.GetComponent<Renderer>() != (Object) null) {
+      if (this.GetComponent<Renderer>() != null) {
         this.GetComponent<Renderer>().sortingLayerName = this.sortingLayer;
         this.GetComponent<Renderer>().sortingOrder = this.sortingOrder;
       }
-      if ((Object) this.GetComponent<SkinnedMeshRenderer>() == (Object) null)
+      if (this.GetComponent<SkinnedMeshRenderer>() == null)
         return;
       this.GetComponent<SkinnedMeshRenderer>().sortingLayerName = this.sortingLayer;
       this.GetComponent<SkinnedMeshRenderer>().sortingOrder = this.sortingOrder;

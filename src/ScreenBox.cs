@@ -54,7 +54,7 @@ public class ScreenBox : MonoBehaviour {
       for (int index = 0; index < this.transform.childCount; ++index) {
         // Children holding a Transition stay active; a non-player activator inside the box
         // reactivates the rest.
-        if (!(bool) (Object) this.transform.GetChild(index).GetComponent<Transition>())
+        if (!this.transform.GetChild(index).GetComponent<Transition>())
           this.transform.GetChild(index).gameObject.SetActive(false);
       }
       this.cam = Camera.main.GetComponent<CameraMovement>();
@@ -69,7 +69,7 @@ public class ScreenBox : MonoBehaviour {
     }
 
     private void Update() {
-      if ((Object) this.player == (Object) null) {
+      if (this.player == null) {
         // The player is fetched lazily, so this does not depend on CameraMovement.Start having run
         // first; checking begins on the next frame.
         this.player = this.cam.player.transform;
@@ -81,9 +81,9 @@ public class ScreenBox : MonoBehaviour {
       for (int index = 0; index < GameMaster.frameActivators.Count; ++index) {
         // Bounds are exclusive, so an activator exactly on an edge is in neither of two boxes that
         // share that edge.
-        if ((double) GameMaster.frameActivators[index].position.x > (double) this.min.x && (double) GameMaster.frameActivators[index].position.x < (double) this.max.x && ((double) GameMaster.frameActivators[index].position.y > (double) this.min.y && (double) GameMaster.frameActivators[index].position.y < (double) this.max.y)) {
-          if ((Object) GameMaster.frameActivators[index] == (Object) NewPlayer.p.transform) {
-            if ((Object) CameraMovement.c.active == (Object) this) {
+        if (GameMaster.frameActivators[index].position.x > this.min.x && GameMaster.frameActivators[index].position.x < this.max.x && GameMaster.frameActivators[index].position.y > this.min.y && GameMaster.frameActivators[index].position.y < this.max.y) {
+          if (GameMaster.frameActivators[index] == NewPlayer.p.transform) {
+            if (CameraMovement.c.active == this) {
               // While the box is already active, it keeps storing the current camera position for
               // a later return.
               this.lastCamPos = Camera.main.transform.position;
@@ -109,13 +109,13 @@ public class ScreenBox : MonoBehaviour {
         this.max = new Vector2(this.center.x + this.width / 2f, this.center.y + this.height / 2f);
       }
       Gizmos.color = Color.red;
-      Gizmos.DrawWireSphere((Vector3) this.center, 0.25f);
-      Gizmos.DrawLine((Vector3) this.min, (Vector3) new Vector2(this.min.x, this.max.y));
-      Gizmos.DrawLine((Vector3) new Vector2(this.min.x, this.max.y), (Vector3) this.max);
-      Gizmos.DrawLine((Vector3) this.max, (Vector3) new Vector2(this.max.x, this.min.y));
-      Gizmos.DrawLine((Vector3) new Vector2(this.max.x, this.min.y), (Vector3) this.min);
+      Gizmos.DrawWireSphere(this.center, 0.25f);
+      Gizmos.DrawLine(this.min, new Vector2(this.min.x, this.max.y));
+      Gizmos.DrawLine(new Vector2(this.min.x, this.max.y), this.max);
+      Gizmos.DrawLine(this.max, new Vector2(this.max.x, this.min.y));
+      Gizmos.DrawLine(new Vector2(this.max.x, this.min.y), this.min);
       Gizmos.color = Color.yellow;
-      Gizmos.DrawWireSphere ((Vector3)(center+focusOffset), 0.25f);
+      Gizmos.DrawWireSphere (center+focusOffset, 0.25f);
     }
 
     private void OnDrawGizmosSelected() {
@@ -124,13 +124,13 @@ public class ScreenBox : MonoBehaviour {
         this.max = new Vector2(this.center.x + this.width / 2f, this.center.y + this.height / 2f);
       }
       Gizmos.color = Color.green;
-      Gizmos.DrawWireSphere((Vector3) this.center, 0.25f);
-      Gizmos.DrawLine((Vector3) this.min, (Vector3) new Vector2(this.min.x, this.max.y));
-      Gizmos.DrawLine((Vector3) new Vector2(this.min.x, this.max.y), (Vector3) this.max);
-      Gizmos.DrawLine((Vector3) this.max, (Vector3) new Vector2(this.max.x, this.min.y));
-      Gizmos.DrawLine((Vector3) new Vector2(this.max.x, this.min.y), (Vector3) this.min);
+      Gizmos.DrawWireSphere(this.center, 0.25f);
+      Gizmos.DrawLine(this.min, new Vector2(this.min.x, this.max.y));
+      Gizmos.DrawLine(new Vector2(this.min.x, this.max.y), this.max);
+      Gizmos.DrawLine(this.max, new Vector2(this.max.x, this.min.y));
+      Gizmos.DrawLine(new Vector2(this.max.x, this.min.y), this.min);
       Gizmos.color = Color.yellow;
-      Gizmos.DrawWireSphere((Vector3) (this.center + this.focusOffset), 0.25f);
+      Gizmos.DrawWireSphere(this.center + this.focusOffset, 0.25f);
     }
 
     public enum CameraSize{
