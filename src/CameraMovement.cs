@@ -62,14 +62,14 @@ public class CameraMovement : MonoBehaviour {
         return;
       // Groups are flattened as SetParallax flattens them, so each layer has its origin.
       List<Transform> globalLayers = new List<Transform>();
-      foreach (Transform transform in GameObject.Find("Global Parallax").transform) {
-        if (transform.tag == "ParallaxGroup" && transform.position.z >= this.camset.orthoZero)
-          this.RecursiveAdd(transform, globalLayers);
+      foreach (Transform layer in GameObject.Find("Global Parallax").transform) {
+        if (layer.tag == "ParallaxGroup" && layer.position.z >= this.camset.orthoZero)
+          this.RecursiveAdd(layer, globalLayers);
         else
-          globalLayers.Add(transform);
+          globalLayers.Add(layer);
       }
-      foreach (Transform transform in globalLayers)
-        this.GetComponent<CameraSettings>().layerOrigins.Add(new Vector3(transform.position.x, transform.position.y, 0.0f));
+      foreach (Transform layer in globalLayers)
+        this.GetComponent<CameraSettings>().layerOrigins.Add(new Vector3(layer.position.x, layer.position.y, 0.0f));
     }
 
     private void Update() {
@@ -110,8 +110,7 @@ public class CameraMovement : MonoBehaviour {
     }
 
     private void SetCamPos(Vector3 pos) {
-      Vector3 position = Camera.main.transform.position;
-      Camera.main.transform.position = new Vector3(pos.x, pos.y, position.z);
+      Camera.main.transform.position = new Vector3(pos.x, pos.y, Camera.main.transform.position.z);
     }
 
 
@@ -138,8 +137,8 @@ public class CameraMovement : MonoBehaviour {
       if (this.currentParallax != null && this.currentParallax.Equals(go))
         return;
       if (this.currentParallax != null) {
-        foreach (Transform transform in this.currentParallax.transform)
-          transform.gameObject.SetActive(false);
+        foreach (Transform child in this.currentParallax.transform)
+          child.gameObject.SetActive(false);
       }
       this.currentParallax = go;
       this.camset.layers = new List<Transform>();
@@ -147,32 +146,32 @@ public class CameraMovement : MonoBehaviour {
         return;
       // Children are copied first because the loop reparents some of them, which changes go's
       // child list.
-      List<Transform> transformList = new List<Transform>();
+      List<Transform> children = new List<Transform>();
       foreach (Transform t in go.transform)
-          transformList.Add(t);
-      foreach (Transform transform in transformList) {
-        transform.gameObject.SetActive(true);
+          children.Add(t);
+      foreach (Transform layer in children) {
+        layer.gameObject.SetActive(true);
         // Layers in front of orthoZero get a scaled container; the name check stops an existing
         // container from being wrapped again when the box is revisited.
-        if (transform.position.z < this.camset.orthoZero && transform.name != "ProceduralForegroundContainer") {
+        if (layer.position.z < this.camset.orthoZero && layer.name != "ProceduralForegroundContainer") {
           // With orthoZero 0, orthoBack 30 and z -6, depth is 0.2; for a box 60 wide and a view 20
           // wide, extraWidth is 8 and the scale is 1 + 8/60, about 1.13.
-          float depth = (this.camset.orthoZero - transform.position.z) / (this.camset.orthoBack - this.camset.orthoZero);
+          float depth = (this.camset.orthoZero - layer.position.z) / (this.camset.orthoBack - this.camset.orthoZero);
           float extraWidth = depth * (this.active.width - this.size.x);
           float extraHeight = depth * (this.active.height - this.size.y);
           bool widthDominant = extraWidth > extraHeight;
           GameObject container = new GameObject("ProceduralForegroundContainer");
           container.transform.SetParent(go.transform);
-          container.transform.localPosition = new Vector3(0.0f, 0.0f, transform.position.z);
-          container.transform.localPosition += widthDominant ? new Vector3(0.0f, transform.localPosition.y, 0.0f) : new Vector3(transform.localPosition.x, 0.0f, 0.0f);
-          transform.SetParent(container.transform);
+          container.transform.localPosition = new Vector3(0.0f, 0.0f, layer.position.z);
+          container.transform.localPosition += widthDominant ? new Vector3(0.0f, layer.localPosition.y, 0.0f) : new Vector3(layer.localPosition.x, 0.0f, 0.0f);
+          layer.SetParent(container.transform);
           float scale = widthDominant ? extraWidth / this.active.width : extraHeight / this.active.height;
           container.transform.localScale = Vector3.one * (1f + scale);
           this.camset.layers.Add(container.transform);
-        } else if (transform.tag == "ParallaxGroup")
-          this.RecursiveAdd(transform, this.camset.layers);
+        } else if (layer.tag == "ParallaxGroup")
+          this.RecursiveAdd(layer, this.camset.layers);
         else
-          this.camset.layers.Add(transform);
+          this.camset.layers.Add(layer);
       }
     }
 
@@ -181,16 +180,16 @@ public class CameraMovement : MonoBehaviour {
     /// as a layer itself.
     /// </summary>
     private void RecursiveAdd(Transform t, List<Transform> layers) {
-      foreach (Transform t1 in t) {
-        if (t1.childCount > 0 && t1.tag == "ParallaxGroup")
-          this.RecursiveAdd(t1, layers);
+      foreach (Transform child in t) {
+        if (child.childCount > 0 && child.tag == "ParallaxGroup")
+          this.RecursiveAdd(child, layers);
         else
-          layers.Add(t1);
+          layers.Add(child);
       }
     }
 
     public Vector2 GetSize() {
-      float num = Camera.main.orthographicSize * 2f;
-      return new Vector2(num * Camera.main.aspect, num);
+      float height = Camera.main.orthographicSize * 2f;
+      return new Vector2(height * Camera.main.aspect, height);
     }
 }
