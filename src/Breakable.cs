@@ -140,8 +140,7 @@ public class Breakable : Attackable
             }
 
             t.gameObject.SetActive(true);
-            PhysicsBase p;
-            p = t.GetComponent<PhysicsBase>();
+            PhysicsBase p = t.GetComponent<PhysicsBase>();
 
             if (p)
             {

@@ -107,7 +107,7 @@ public class DialogueHandler : MonoBehaviour
         dh.sayBox.text = "\"\"";
         typing = true;
         // Type runs at once and then every typeSpeed seconds until EndTyping cancels it.
-        dh.GetComponent<DialogueHandler>().InvokeRepeating("Type", 0, typeSpeed);
+        dh.InvokeRepeating("Type", 0, typeSpeed);
     }
 
     public static void Disable()
@@ -220,7 +220,7 @@ public class DialogueHandler : MonoBehaviour
         }
         // The parser has set selected to 0, so -1 clamps back to 0, highlights the first row and
         // plays the switch sound.
-        dh.GetComponent<DialogueHandler>().Select(-1);
+        dh.Select(-1);
     }
 
     void Change()

@@ -158,7 +158,7 @@ public class DialogueParser : MonoBehaviour
             else if (command.StartsWith("auto"))
             {
                 // Any "auto" command containing "true" turns automatic on; any other turns it off.
-                dt.automatic = command.Contains("true") ? true : false;
+                dt.automatic = command.Contains("true");
             }
             else if (command.StartsWith("radius"))
             {

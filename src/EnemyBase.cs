@@ -114,8 +114,7 @@ public class EnemyBase : Breakable
 
     void SetLayer(string layer, GameObject go)
     {
-        int l = LayerMask.NameToLayer(layer);
-        go.gameObject.layer = l;
+        go.layer = LayerMask.NameToLayer(layer);
 
         for (int i = 0; i < go.transform.childCount; i++)
         {

@@ -212,8 +212,7 @@ public class InputHandler : MonoBehaviour {
                     return Input.GetKeyDown(keyboardButtons[b]);
             }
         } else {
-            string s1 = buttonBindings[b];
-            System.Reflection.FieldInfo field = typeof(GamepadState).GetField(s1);//name of button as string
+            System.Reflection.FieldInfo field = typeof(GamepadState).GetField(buttonBindings[b]);//name of button as string
             bool curr = (bool)field.GetValue(currentGamepad);//get this frame value
             bool prev = (bool)field.GetValue(prevGamepad);//get last frame value
             switch (s) {
@@ -250,8 +249,7 @@ public class InputHandler : MonoBehaviour {
                     s = AxisState.Positive;
                 }
             }
-            string s1 = axisBindings[a];
-            System.Reflection.FieldInfo field = typeof(GamepadState).GetField(s1);
+            System.Reflection.FieldInfo field = typeof(GamepadState).GetField(axisBindings[a]);
             float curr = (float)field.GetValue(currentGamepad);
             float prev = (float)field.GetValue(prevGamepad);
             switch (s) {
@@ -293,7 +291,7 @@ public class InputHandler : MonoBehaviour {
         float prev = (float)field.GetValue(prevGamepad);
         switch (state) {
             case AxisState.State:
-                return (float)field.GetValue(currentGamepad);
+                return curr;
             case AxisState.Positive:
                 return curr > deadzone && prev <= deadzone ? 1 : 0;
             case AxisState.Negative:

@@ -134,8 +134,8 @@ public class MovingPlatform : Springer
 
         box.offset = defaultOffset + (Vector2)(nextPos - transform.position);
 
-        leftGear.localEulerAngles = leftGear.localEulerAngles = new Vector3(0, 0, leftGear.localEulerAngles.z + ((leftGear.position.y - lPrevY) / gearSize) * 360);
-        rightGear.localEulerAngles = rightGear.localEulerAngles = new Vector3(0, 0, rightGear.localEulerAngles.z + ((rPrevY - rightGear.position.y)/gearSize) * 360);
+        leftGear.localEulerAngles = new Vector3(0, 0, leftGear.localEulerAngles.z + ((leftGear.position.y - lPrevY) / gearSize) * 360);
+        rightGear.localEulerAngles = new Vector3(0, 0, rightGear.localEulerAngles.z + ((rPrevY - rightGear.position.y)/gearSize) * 360);
     }
 
     void FixedUpdate()

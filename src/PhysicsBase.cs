@@ -153,9 +153,7 @@ public class PhysicsBase : MonoBehaviour
 
     protected void AddRaycaster(Vector2 origin, Vector2 dir)
     {
-        LayerMask newlm = Physics2D.AllLayers;
-
-        AddRaycaster(origin, dir, newlm);
+        AddRaycaster(origin, dir, Physics2D.AllLayers);
     }
     
     /// <summary>
@@ -176,7 +174,6 @@ public class PhysicsBase : MonoBehaviour
 
         //Find total vector, create engine
         Vector2 upcoming = v + AddPersistentForce(angle);
-        Vector2 startPos = (Vector2)transform.position + boxOffset + (upcoming);
         if (tethered)
         {
             upcoming = AdjustForTethers(upcoming);
