@@ -178,27 +178,27 @@ public class EnemyBase : Breakable
             }
         }
 
-        if (probeTriggers[0])
+        if (GetProbe(Probe.Type.Up))
         {
             TriggerUp();
         }
 
-        if (probeTriggers[1])
+        if (GetProbe(Probe.Type.Down))
         {
             TriggerDown();
         }
 
-        if (probeTriggers[2])
+        if (GetProbe(Probe.Type.Left))
         {
             TriggerLeft();
         }
 
-        if (probeTriggers[3])
+        if (GetProbe(Probe.Type.Right))
         {
             TriggerRight();
         }
 
-        if (probeTriggers[4])
+        if (GetProbe(Probe.Type.Attack))
         {
             TriggerAttack();
         }

@@ -36,17 +36,17 @@ public class PlayerStats : MonoBehaviour
     
     public void AddItem(string item)
     {
-        bool anim = false;
+        bool quiet = false;
         if (item.StartsWith("quiet"))
         {
-            anim = true;
+            quiet = true;
             item = item.Substring(6);
         }
 
         if (!inventory.Contains(item))
         {
             inventory.Add(item);
-            if(!anim)
+            if(!quiet)
                 AddAnim(item);
         }
     }
